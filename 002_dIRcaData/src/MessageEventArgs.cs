@@ -1,0 +1,9 @@
+using System;
+
+namespace dIRca.Data
+{
+    public class MessageEventArgs : EventArgs
+    {
+        public Message Message { get; set; }
+    }
+}

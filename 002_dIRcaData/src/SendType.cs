@@ -1,0 +1,11 @@
+namespace dIRca.Data
+{
+    public enum SendType
+    {
+        Normal,
+        Action,
+        Notice,
+        Version,
+        VersionResult
+    }
+}

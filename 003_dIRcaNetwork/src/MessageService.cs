@@ -124,7 +124,7 @@ namespace dIRca.Network
                 // A sent line has no server prefix, so ParseSentMessage adds ":nick!email" before
                 // parsing. Without it lineSplit[1] would be the argument rather than the command,
                 // and no ":" regex would match.
-                string stringMessage = ParseSentMessage(message.TrimEnd(Environment.NewLine.ToCharArray()));
+                string stringMessage = ParseSentMessage(message.TrimEnd("\r\n".ToCharArray()));
                 var data = ParseMessage(stringMessage);
 
                 if (data != null)
@@ -357,9 +357,9 @@ namespace dIRca.Network
                     break;
                 case ReceiveType.NickChangeReceived:
                     // Any NICK line is assumed to rename this client, and the leading ':' of the
-                    // new nick is removed. This also changes the prefix used for later sent lines
-                    // and the ModeReceived test.
-                    _nickName = lineSplit[2].Remove(0, 1);
+                    // new nick, where it has one, is removed. This also changes the prefix used for
+                    // later sent lines and the ModeReceived test.
+                    _nickName = lineSplit[2].TrimStart(':');
                     break;
             }
             // Runs after the type switch and overrides its channel for these numerics, which

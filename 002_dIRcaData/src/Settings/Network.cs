@@ -1,0 +1,7 @@
+namespace dIRca.Data.Settings
+{
+    public class Network
+    {
+        public string Name { get; set; }
+    }
+}

@@ -2,14 +2,13 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using WP7Contrib.View.Controls.Orientation;
 
-namespace dIRca
+namespace dIRca.WP7
 {
     public partial class App : Application
     {

@@ -8,7 +8,6 @@ using GalaSoft.MvvmLight.Command;
 using WP7Contrib.Logging;
 using WP7Contrib.Services.Navigation;
 using WP7Contrib.Services.Storage;
-using WP7Contrib.View.Controls.Utility;
 
 namespace dIRca.WP7.ViewModels
 {

@@ -1,12 +1,7 @@
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using dIRca.WP7.Models;
-using dIRca.WP7.Settings;
-using dIRca.WP7.Utils;
 using System.Windows;
 using GalaSoft.MvvmLight.Messaging;
-using dIRca.WP7.SettingsModels;
-using WP7Contrib.View.Controls;
 using System.Windows.Controls;
 
 namespace dIRca.WP7.Views

@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Phone.Controls;
@@ -39,5 +40,18 @@ namespace dIRca
             UpdateLayout();
             message.ScrollIntoView(message.SelectedItem);
         }     
+
+        // Application bar buttons take no Command, so each click runs the view model's command.
+        private void ConnectClick(object sender, EventArgs e) { ((MainViewModel)DataContext).ConnectCommand.Execute(null); }
+
+        private void DisconnectClick(object sender, EventArgs e) { ((MainViewModel)DataContext).DisconnectCommand.Execute(null); }
+
+        private void ConnectionsListClick(object sender, EventArgs e) { ((MainViewModel)DataContext).ConnectionsListCommand.Execute(null); }
+
+        private void SettingsClick(object sender, EventArgs e) { ((MainViewModel)DataContext).SettingsCommand.Execute(null); }
+
+        private void AboutClick(object sender, EventArgs e) { ((MainViewModel)DataContext).AboutCommand.Execute(null); }
+
+        private void ScreenshotClick(object sender, EventArgs e) { ((MainViewModel)DataContext).ScreenshotCommand.Execute(null); }
     }
 }

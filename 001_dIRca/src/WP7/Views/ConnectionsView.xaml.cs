@@ -1,5 +1,7 @@
+using System;
 using System.Windows.Controls;
 using Microsoft.Phone.Controls;
+using dIRca.WP7.ViewModels;
 
 namespace dIRca.WP7.Views {
     public partial class ConnectionsView : PhoneApplicationPage {
@@ -18,5 +20,10 @@ namespace dIRca.WP7.Views {
                 list.ScrollIntoView(list.SelectedItem);
             }
         }
+
+        // Application bar items take no Command, so each click runs the view model's command.
+        private void DeleteClick(object sender, EventArgs e) { ((ConnectionsViewModel)DataContext).DeleteCommand.Execute(null); }
+
+        private void ScreenshotClick(object sender, EventArgs e) { ((ConnectionsViewModel)DataContext).ScreenshotCommand.Execute(null); }
     }
 }

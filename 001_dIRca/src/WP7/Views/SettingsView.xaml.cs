@@ -1,8 +1,10 @@
+using System;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using System.Windows;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows.Controls;
+using dIRca.WP7.ViewModels;
 
 namespace dIRca.WP7.Views
 {
@@ -14,5 +16,12 @@ namespace dIRca.WP7.Views
             // app bar items stay null even afterwards.
             InitializeComponent();
         }
+
+        // Application bar items take no Command, so each click runs the view model's command.
+        private void SaveClick(object sender, EventArgs e) { ((SettingsViewModel)DataContext).SaveCommand.Execute(null); }
+
+        private void RestoreDefaultClick(object sender, EventArgs e) { ((SettingsViewModel)DataContext).RestoreDefaultCommand.Execute(null); }
+
+        private void ScreenshotClick(object sender, EventArgs e) { ((SettingsViewModel)DataContext).ScreenshotCommand.Execute(null); }
     }
 }

@@ -77,7 +77,8 @@ namespace dIRca.Tests
                 server.Accept();
                 server.Reader.ReadLine();
                 server.Reader.ReadLine();
-                WaitFor(() => main.DisconnectCommand.CanExecute(null));
+                WaitFor(() => { lock (flags) return flags.Count == 3; });
+                Assert.True(main.DisconnectCommand.CanExecute(null));
                 lock (flags) Assert.Equal(new[] { "CanConnect=False", "CanConnect=True", "CanDisconnect=True" }, flags);
 
                 main.SendBuffer += "#test";

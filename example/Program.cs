@@ -42,7 +42,11 @@ namespace dIRca.Example
             _app = new App();
             _locator = new ViewModelLocator();
             _app.RootFrame.Navigated += (sender, e) => Show(e.Uri.OriginalString);
-            OnUIThread(() => _app.RootFrame.Navigate(new Uri(MainPageUri, UriKind.Relative)));
+            OnUIThread(() =>
+            {
+                Watch(_locator.MainViewModel);
+                _app.RootFrame.Navigate(new Uri(MainPageUri, UriKind.Relative));
+            });
 
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -80,7 +84,6 @@ namespace dIRca.Example
                     var main = _locator.MainViewModel;
                     _page = new MainPage { DataContext = main };
                     main.LayoutRootCommand.Execute(_page);
-                    Watch(main);
                     break;
                 case "/Views/ConnectionsView.xaml":
                     _page = new ConnectionsView { DataContext = _locator.ConnectionsViewModel };
@@ -106,7 +109,6 @@ namespace dIRca.Example
         /// </summary>
         private static void Watch(MainViewModel main)
         {
-            if (_printed.Count > 0) return;
             Action<ChannelViewModel> follow = page =>
             {
                 _printed[page] = 0;

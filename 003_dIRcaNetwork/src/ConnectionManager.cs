@@ -110,7 +110,8 @@ namespace dIRca.Network
 
             messageService.SendMessage("NICK " + _client.NickName);
             messageService.SendMessage("USER " + _client.Email.Split('@')[0] + " 0 * :" + _client.Name);
-            // A read failure gives an empty line, so the loop also stops once Disconnect closed it.
+            // A read failure gives null as the end of the stream does, so the loop stops when the
+            // connection drops or Disconnect closed it.
             while (connectionService.IsConnected && messageService.ReceiveMessage() != null)
             {
             }

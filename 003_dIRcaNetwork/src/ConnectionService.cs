@@ -113,6 +113,8 @@ namespace dIRca.Network
                         if (port <= 0) port = _defaultPort;
                         if (!string.IsNullOrEmpty(hostname))  // Has to have a hostname to connect
                         {
+                            // A client left by a failed attempt or a reusing Disconnect is closed first.
+                            Close();
                             _tcpClient = new Homebrew.Net.Sockets.TcpClient();
                             // Connecting is raised only when there is a host name, right before
                             // the connect attempt.
@@ -123,7 +125,9 @@ namespace dIRca.Network
 
                 }
                 catch (Exception exception)
-                { }
+                {
+                    logger.Error(exception, "Could not connect to " + _server.HostName);
+                }
                 // Success is judged by the socket's own state rather than by whether Connect
                 // threw. An empty host name or any exception ends here and raises Disconnected.
                 if (_tcpClient != null && _tcpClient.Client != null && _tcpClient.Client.Connected)
@@ -137,14 +141,15 @@ namespace dIRca.Network
                 else
                 {
                     IsConnected = false;
+                    Close();
                     OnDisconnected();
                 }
             }
         }
         public void Disconnect(bool reuseSocket)
         {
-            // Must follow Connect, which creates _tcpClient.
-            if (_tcpClient.Client != null)
+            // Connect creates _tcpClient only when there is a host name.
+            if (_tcpClient != null && _tcpClient.Client != null)
                 _tcpClient.Client.Disconnect(reuseSocket);
             IsConnected = false;
             // Indicate here that we are disconnected
@@ -156,20 +161,24 @@ namespace dIRca.Network
             }
         }
         /// <summary>
-        /// Closes the socket.
+        /// Closes the socket, where there is a client.
         /// </summary>
         void Close()
         {
-            _tcpClient.Close();
+            if (_tcpClient != null)
+                _tcpClient.Close();
         }
 
         /// <summary>
-        /// Closes first, then disposes the socket, then drops the client.
+        /// Closes first, then disposes the socket, then drops the client. Without a client, as
+        /// before any Connect or after an earlier Dispose, there is nothing to do.
         /// </summary>
         public void Dispose()
         {
+            if (_tcpClient == null) return;
             Close();
-            _tcpClient.Client.Dispose();
+            if (_tcpClient.Client != null)
+                _tcpClient.Client.Dispose();
             _tcpClient = null;
         }
         #endregion

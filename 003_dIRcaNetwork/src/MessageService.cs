@@ -64,7 +64,8 @@ namespace dIRca.Network
 
         public MessageService(NetworkStream networkStream, string serverName, string nickName, string email)
         {
-            _stream = networkStream;
+            // Set through the property, so a stream given here gets its reader and writer.
+            Stream = networkStream;
             _serverName = serverName;
             _nickName = nickName;
             _email = email;
@@ -99,8 +100,7 @@ namespace dIRca.Network
             WriteBase(message);
         }
         /// <summary>
-        /// Write failures are swallowed: a failed send is neither logged nor raised as MessageSent,
-        /// and the caller gets no signal.
+        /// A failed send is logged and not raised as MessageSent; the caller gets no signal.
         /// </summary>
         private void WriteBase(string message)
         {
@@ -111,9 +111,9 @@ namespace dIRca.Network
                 _streamWriter.Flush();
                 succeed = true;
             }
-            catch (Exception)
+            catch (Exception exception)
             {
-
+                logger.Error(exception, "RAW: NOT SENT " + message);
             }
 
             if (succeed)
@@ -193,8 +193,10 @@ namespace dIRca.Network
             {
                 result = _streamReader.ReadLine();
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                logger.Error(exception, "RAW: READ FAILED");
+                result = null;
             }
 
             // ReadLine strips the line terminator, so this test only matches a line that still
@@ -202,8 +204,8 @@ namespace dIRca.Network
             if (result == "\r\n")
                 result = string.Empty;
 
-            // A read failure leaves result empty and end of stream gives null; neither is parsed
-            // or raised, and the caller sees the same empty or null value.
+            // A read failure and the end of the stream both give null; it is neither parsed nor
+            // raised, and the caller sees the null.
             if (!string.IsNullOrEmpty(result))
             {
                 var raw = "RAW: READ " + result;
@@ -353,13 +355,16 @@ namespace dIRca.Network
                     channel = lineSplit[3];
                     break;
                 case ReceiveType.UserListReceived:
-                    channel = lineSplit[4];
+                    // The names reply has a channel type word before the channel; the end of
+                    // names has not.
+                    channel = replyCode == ReplyCode.EndOfNames ? lineSplit[3] : lineSplit[4];
                     break;
                 case ReceiveType.NickChangeReceived:
-                    // Any NICK line is assumed to rename this client, and the leading ':' of the
-                    // new nick, where it has one, is removed. This also changes the prefix used for
-                    // later sent lines and the ModeReceived test.
-                    _nickName = lineSplit[2].TrimStart(':');
+                    // A NICK line from this client's own nick renames it, and the leading ':' of
+                    // the new nick, where it has one, is removed. This also changes the prefix used
+                    // for later sent lines and the ModeReceived test.
+                    if (nick == _nickName)
+                        _nickName = lineSplit[2].TrimStart(':');
                     break;
             }
             // Runs after the type switch and overrides its channel for these numerics, which
@@ -367,9 +372,11 @@ namespace dIRca.Network
             switch (replyCode)
             {
                 case ReplyCode.List:
-                case ReplyCode.ListEnd:
                 case ReplyCode.ErrorNoChannelModes:
                     channel = lineSplit[3];
+                    break;
+                case ReplyCode.ListEnd:
+                    // The end of the list names no channel.
                     break;
             }
 

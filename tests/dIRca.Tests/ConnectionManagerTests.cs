@@ -58,12 +58,14 @@ namespace dIRca.Tests
                 Assert.Equal("#test", channel.Name);
                 Assert.Equal(new[] { "tester", "@op" }, channel.NickNames);
 
+                // Another user's new nick is not this client's.
+                server.Writer.WriteLine(":op!o@host NICK :opnew");
+                server.Writer.WriteLine("PING :irc.example.net");
+                Assert.Equal("PONG :irc.example.net", server.Reader.ReadLine());
+
                 manager.SendMessage("#test", "hello all");
                 Assert.Equal("PRIVMSG #test :hello all", server.Reader.ReadLine());
                 Assert.Contains(channel.Messages, m => m.MessageData == "hello all" && m.NickName == "tester");
-
-                server.Writer.WriteLine("PING :irc.example.net");
-                Assert.Equal("PONG :irc.example.net", server.Reader.ReadLine());
 
                 manager.Disconnect();
                 Assert.Equal("QUIT :bye now", server.Reader.ReadLine());

@@ -19,8 +19,7 @@ namespace dIRca.Tests
                 var client = new Homebrew.Net.Sockets.TcpClient();
                 client.Connect("127.0.0.1", server.Port);
                 server.Accept();
-                var service = new MessageService(null, "irc.example.net", "me", "me@example.net");
-                service.Stream = client.GetStream();
+                var service = new MessageService(client.GetStream(), "irc.example.net", "me", "me@example.net");
                 service.MessageReceived += (sender, e) => received.Add(e.Message);
                 foreach (var line in lines)
                 {
@@ -37,6 +36,7 @@ namespace dIRca.Tests
         [InlineData(":bob!b@host PRIVMSG #test :hi there", ReceiveType.GroupMessageReceived, "bob", "hi there", "#test")]
         [InlineData(":bob!b@host PRIVMSG me :psst", ReceiveType.MessageReceived, "bob", "psst", "Status")]
         [InlineData(":bob!b@host JOIN :#test", ReceiveType.JoinReceived, "bob", "#test", "#test")]
+        [InlineData(":irc.example.net 366 me #test :End of NAMES list", ReceiveType.UserListReceived, null, "End of NAMES list", "#test")]
         [InlineData(":irc.example.net 999 me :odd", ReceiveType.Unknown, null, "odd", "Status")]
         public void ParsesTypeNickTextAndWindow(string line, ReceiveType type, string nick, string text, string window)
         {
@@ -95,6 +95,8 @@ namespace dIRca.Tests
                 server.Accept();
                 Assert.True(connection.IsConnected);
                 connection.Disconnect(false);
+                connection.Shutdown();
+                connection.Shutdown();
             }
 
             var raised = new List<string>();
@@ -103,6 +105,8 @@ namespace dIRca.Tests
             none.Disconnected += (sender, e) => raised.Add("Disconnected");
             none.Connect();
             Assert.Equal(new[] { "Disconnected" }, raised);
+            none.Disconnect(false);
+            none.Dispose();
         }
     }
 }

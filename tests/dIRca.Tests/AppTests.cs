@@ -70,10 +70,12 @@ namespace dIRca.Tests
                 var flags = new List<string>();
                 main.PropertyChanged += (sender, e) =>
                 {
-                    if (e.PropertyName.StartsWith("Can")) lock (flags) flags.Add(e.PropertyName + "=" + (e.PropertyName == "CanConnect" ? main.CanConnect : main.CanDisconnect));
+                    if (e.PropertyName.StartsWith("Can")) lock (flags) flags.Add(e.PropertyName + "=" + (e.PropertyName == "CanConnect" ? main.CanConnect : main.CanDisconnect) +
+                                                                   (Thread.CurrentThread.Name == "UI" ? "" : " off the UI thread"));
                 };
 
-                main.ConnectCommand.Execute(null);
+                // Tapped on the UI thread, where the bound buttons follow the flags.
+                Deployment.Current.Dispatcher.BeginInvoke(() => main.ConnectCommand.Execute(null));
                 server.Accept();
                 server.Reader.ReadLine();
                 server.Reader.ReadLine();

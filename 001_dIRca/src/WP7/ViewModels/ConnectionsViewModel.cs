@@ -110,6 +110,8 @@ namespace dIRca.WP7.ViewModels
                 _lastConnectionService = lastConnectionService;
             }
             PageTitle = "Recent Connections";
+            // The designer has no service to list.
+            if(IsInDesignMode) return;
             // With an empty list, nothing is selected and delete stays disabled.
             Items = new CollectionViewSource { Source = _lastConnectionService.ItemsList };
             if(_lastConnectionService.ItemsList.Count > 0)

@@ -65,18 +65,18 @@ namespace dIRca.WP7.ViewModels
                 SelectedPage = vm;
             });
             
-            // The flags are set on the raising thread. The page lookup and refresh run on the UI
-            // thread, and the first page whose model name matches is refreshed.
+            // The flags, which the commands and bound controls follow, the page lookup and the
+            // refresh run on the UI thread, and the first page whose model name matches is refreshed.
             _connectionManager.RefreshMessages += (sender, e) =>
             {
-                if(CanConnect == false)
-                    CanConnect = true;
-
-                if(CanDisconnect == false)
-                    CanDisconnect = true;
-
                 ExecuteOnUIThread(() =>
                 {
+                    if(CanConnect == false)
+                        CanConnect = true;
+
+                    if(CanDisconnect == false)
+                        CanDisconnect = true;
+
                     var channels = Pages.Where(p => p.Model.Name == e.Name);
                     var channel = channels.FirstOrDefault();
                     channel.Refresh();

@@ -355,9 +355,7 @@ namespace dIRca.Network
                     channel = lineSplit[3];
                     break;
                 case ReceiveType.UserListReceived:
-                    // The names reply has a channel type word before the channel; the end of
-                    // names has not.
-                    channel = replyCode == ReplyCode.EndOfNames ? lineSplit[3] : lineSplit[4];
+                    channel = lineSplit[4];
                     break;
                 case ReceiveType.NickChangeReceived:
                     // A NICK line from this client's own nick renames it, and the leading ':' of
@@ -368,9 +366,11 @@ namespace dIRca.Network
                     break;
             }
             // Runs after the type switch and overrides its channel for these numerics, which
-            // GetMessageType maps to ChannelListReceived or Unknown.
+            // GetMessageType maps to UserListReceived, ChannelListReceived or Unknown. The end of
+            // names, unlike the names reply, has no channel type word before its channel.
             switch (replyCode)
             {
+                case ReplyCode.EndOfNames:
                 case ReplyCode.List:
                 case ReplyCode.ErrorNoChannelModes:
                     channel = lineSplit[3];

@@ -27,7 +27,7 @@ namespace dIRca.Tests
                 var folder = AppContext.BaseDirectory;
                 while (!File.Exists(Path.Combine(folder, "dIRca.slnx")))
                     folder = Path.GetDirectoryName(folder.TrimEnd('/'));
-                return Path.Combine(folder, "001_dIRca", "src");
+                return Path.Combine(folder, "dIRca");
             }
         }
 
@@ -43,7 +43,7 @@ namespace dIRca.Tests
             var root = XDocument.Load(Path.Combine(Source, file)).Root;
             var page = typeof(App).Assembly.GetType((string)root.Attribute(X + "Class"));
             Assert.NotNull(page);
-            var keys = XDocument.Load(Path.Combine(Source, "App.xaml")).Descendants().Select(e => (string)e.Attribute(X + "Key")).ToList();
+            var keys = XDocument.Load(Path.Combine(Source, "WP7", "App.xaml")).Descendants().Select(e => (string)e.Attribute(X + "Key")).ToList();
             var dataContext = (string)root.Attribute("DataContext");
             var context = dataContext == null ? null : Resolve(typeof(ViewModelLocator), Regex.Match(dataContext, @"Binding (\w+)").Groups[1].Value);
 

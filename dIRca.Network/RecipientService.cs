@@ -15,9 +15,9 @@ namespace dIRca.Network
         public List<IMessagesView> Channels { get; set; }
         public string ServerName { get; set; }
 
-        private bool _isProperlNamed;
+        private bool _isProperlyNamed;
 
-        private Channel _realChannel;
+        private Channel _pendingChannel;
 
         public event EventHandler<RecipientEventArgs> ChannelAdded;
 
@@ -27,7 +27,7 @@ namespace dIRca.Network
         {
             StatusLog = new StatusLog { Name = "Status", Messages = new List<Message>() };
             Channels = new List<IMessagesView>();
-            _realChannel = new Channel();
+            _pendingChannel = new Channel();
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace dIRca.Network
             {
                 // Records for a window that has no view yet feed the single pending channel.
                 // Records from different windows can mix in it before end of names.
-                ParseMessage(ref _realChannel, record);
+                ParseMessage(ref _pendingChannel, record);
             }
             else
             {
@@ -87,29 +87,29 @@ namespace dIRca.Network
                 recipient.Name = record.WindowName;
                 // The JOIN name wins: topic and names replies only set the name while no JOIN has
                 // been seen.
-                _isProperlNamed = true;
+                _isProperlyNamed = true;
             }
             if (record.ReceiveType == ReceiveType.TopicChangeReceived || record.ReceiveType == ReceiveType.TopicReceived)
             {
-                recipient.Name = _isProperlNamed
+                recipient.Name = _isProperlyNamed
                                      ? recipient.Name
                                      : record.WindowName;
                 recipient.Topic = record.MessageData;
             }
             if (record.ReceiveType == ReceiveType.UserListReceived && record.ReplyCode == ReplyCode.NameReply)
             {
-                recipient.Name = _isProperlNamed
+                recipient.Name = _isProperlyNamed
                                      ? recipient.Name
                                      : record.WindowName;
                 recipient.NickNames.AddRange(ParseNickNames(record.MessageData));
             }
             // The channel is published only if a JOIN preceded it. Without one, the pending data
             // stays and keeps growing until a later JOIN and end of names.
-            if (record.ReceiveType == ReceiveType.UserListReceived && record.ReplyCode == ReplyCode.EndOfNames && _isProperlNamed)
+            if (record.ReceiveType == ReceiveType.UserListReceived && record.ReplyCode == ReplyCode.EndOfNames && _isProperlyNamed)
             {
                 Channels.Add(recipient);
                 OnChannelAdded(recipient);
-                _isProperlNamed = false;
+                _isProperlyNamed = false;
                 // A fresh instance is needed because the published one is now held by Channels;
                 // reusing it would change the listed channel.
                 recipient = new Channel();
@@ -120,8 +120,7 @@ namespace dIRca.Network
         {
             // Split on single spaces gives empty parts for doubled or trailing spaces, and these
             // are dropped. A null message throws.
-            var me = message.Split(' ');
-            return me.Where(x => !string.IsNullOrEmpty(x));
+            return message.Split(' ').Where(x => !string.IsNullOrEmpty(x));
         }
 
         private void OnChannelAdded(IMessagesView recipient)
@@ -134,13 +133,13 @@ namespace dIRca.Network
             }
         }
 
-        private void OnRefreshMessages(string e)
+        private void OnRefreshMessages(string name)
         {
             var eh = RefreshMessages;
 
             if (eh != null)
             {
-                eh(this, new RefreshMessagesEventArgs() { Name = e });
+                eh(this, new RefreshMessagesEventArgs() { Name = name });
             }
         }
     }

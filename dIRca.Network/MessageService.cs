@@ -118,14 +118,12 @@ namespace dIRca.Network
 
             if (succeed)
             {
-                var raw = "RAW: SENT " + message;
-                logger.Info(raw);
+                logger.Info("RAW: SENT " + message);
 
                 // A sent line has no server prefix, so ParseSentMessage adds ":nick!email" before
                 // parsing. Without it lineSplit[1] would be the argument rather than the command,
                 // and no ":" regex would match.
-                string stringMessage = ParseSentMessage(message.TrimEnd("\r\n".ToCharArray()));
-                var data = ParseMessage(stringMessage);
+                var data = ParseMessage(ParseSentMessage(message.TrimEnd("\r\n".ToCharArray())));
 
                 if (data != null)
                 {
@@ -208,8 +206,7 @@ namespace dIRca.Network
             // raised, and the caller sees the null.
             if (!string.IsNullOrEmpty(result))
             {
-                var raw = "RAW: READ " + result;
-                logger.Info(raw);
+                logger.Info("RAW: READ " + result);
 
                 var data = ParseMessage(result);
                 if (data != null)
@@ -228,8 +225,6 @@ namespace dIRca.Network
         /// </summary>
         private Message ParseMessage(string rawline)
         {
-            Message result = null;
-
             if (rawline == null)
             {
                 throw new ArgumentNullException("rawline");
@@ -239,23 +234,23 @@ namespace dIRca.Network
                 throw new ArgumentException("Value must not be empty.", "rawline");
             }
 
-            // Extract the incredibly useful prefix.
-            string prefix;
-            // The prefix is dropped only for splitting; rawline is still passed whole to
+            // The line without its leading ':'.
+            string line;
+            // The ':' is dropped only for splitting; rawline is still passed whole to
             // GetMessageType, whose regexes expect the ':'.
             if (rawline[0] == ':')
             {
-                prefix = rawline.Substring(1);
+                line = rawline.Substring(1);
             }
             else
             {
-                prefix = rawline;
+                line = rawline;
             }
             // Split the raw message by spaces.
-            string[] lineSplit = prefix.Split(' ');
+            string[] lineSplit = line.Split(' ');
 
             // Let's extract information from the prefix.
-            string prefixSplit = lineSplit[0];
+            string prefix = lineSplit[0];
 
             // Holds the command word or a three-digit numeric; the second word, not the first,
             // because the prefix comes first.
@@ -269,32 +264,32 @@ namespace dIRca.Network
 
             // Calculate indexes that we use to identify different
             // parts of the prefix.. OR, the entire raw message.
-            int nickIdx = prefixSplit.IndexOf("!");
-            int identIdx = prefixSplit.IndexOf("@");
+            int nickIdx = prefix.IndexOf("!");
+            int identIdx = prefix.IndexOf("@");
             // Points at the space of the first " :"; the increment moves it to the ':', and
             // Substring(messageIdx + 1) then starts after it. Example: for "a!b@c PRIVMSG #x :hi",
             // IndexOf gives 15, incremented to 16, and the text taken is "hi".
-            int messageIdx = prefix.IndexOf(" :");
+            int messageIdx = line.IndexOf(" :");
             if (messageIdx != -1) messageIdx++;
 
             // Start assigning things.
             if (nickIdx != -1)
             {
-                nick = prefixSplit.Substring(0, nickIdx);
+                nick = prefix.Substring(0, nickIdx);
             }
             else
             {
                 if (identIdx != -1)
                 {
-                    nick = prefixSplit.Substring(0, identIdx);
+                    nick = prefix.Substring(0, identIdx);
                 }
                 else
                 {
                     // A prefix with neither '!' nor '@' is taken as a nick only when it has no
                     // '.', so a server name such as "irc.example.net" leaves nick null.
-                    if (!prefixSplit.Contains("."))
+                    if (!prefix.Contains("."))
                     {
-                        nick = prefixSplit;
+                        nick = prefix;
                     }
                 }
             }
@@ -303,11 +298,11 @@ namespace dIRca.Network
             {
                 // Example: "n!u@h" gives nickIdx 1 and identIdx 3, so the length is 3-1-1 = 1 and
                 // ident is "u".
-                ident = prefixSplit.Substring(nickIdx + 1, identIdx - nickIdx - 1);
+                ident = prefix.Substring(nickIdx + 1, identIdx - nickIdx - 1);
             }
             if (identIdx != -1)
             {
-                host = prefixSplit.Substring(identIdx + 1);
+                host = prefix.Substring(identIdx + 1);
             }
 
             // Act according to the poorly formatted raw line :).
@@ -329,7 +324,7 @@ namespace dIRca.Network
             // Extract the message.. The message exists after a space and a colon.
             if (messageIdx != -1)
             {
-                message = prefix.Substring(messageIdx + 1);
+                message = line.Substring(messageIdx + 1);
             }
 
             switch (type)
@@ -388,10 +383,10 @@ namespace dIRca.Network
 
             _count++;
 
-            result = new Message()
+            return new Message()
                          {
                              Count = _count,
-                             Sender = prefixSplit,
+                             Sender = prefix,
                              NickName = nick,
                              Ident = ident,
                              HostName = host,
@@ -401,7 +396,6 @@ namespace dIRca.Network
                              ReceiveType = type,
                              ReplyCode = replyCode,
                          };
-            return result;
         }
 
         /// <summary>
@@ -412,7 +406,6 @@ namespace dIRca.Network
         private ReceiveType GetMessageType(string rawline)
         {
             var match = _replyCodeRegex.Match(rawline);
-            string message = string.Empty;
             if (match.Success)
             {
                 string replyCodeStr = match.Groups[1].Value;
@@ -421,8 +414,7 @@ namespace dIRca.Network
                 // _replyCodes is built once in the constructor.
                 if (Array.IndexOf(_replyCodes, replyCode) == -1)
                 {
-                    message = "This IRC server (" + _serverName + ") doesn't conform to the RFC 2812! ignoring unrecognized replycode '" + replyCode + "'";
-                    logger.Warn(message);
+                    logger.Warn("This IRC server (" + _serverName + ") doesn't conform to the RFC 2812! ignoring unrecognized replycode '" + replyCode + "'");
                     return ReceiveType.Unknown;
                 }
 
@@ -481,8 +473,7 @@ namespace dIRca.Network
                 {
                     return ReceiveType.ErrorMessageReceived;
                 }
-                message = "replycode unknown (" + replyCodeStr + "): \"" + rawline + "\"";
-                logger.Warn(message);
+                logger.Warn("replycode unknown (" + replyCodeStr + "): \"" + rawline + "\"");
                 return ReceiveType.Unknown;
             }
             // PING
@@ -615,14 +606,12 @@ namespace dIRca.Network
             {
                 return ReceiveType.QuitReceived;
             }
-            message = "messagetype unknown: \"" + rawline + "\"";
-            logger.Warn(message);
+            logger.Warn("messagetype unknown: \"" + rawline + "\"");
             return ReceiveType.Unknown;
         }
 
         private string ParseSentMessage(string rawline)
         {
-            string result = string.Empty;
             if (rawline == null)
             {
                 throw new ArgumentNullException("rawline");
@@ -630,8 +619,7 @@ namespace dIRca.Network
             // Builds the "nick!email" form so that the prefix parsing above yields nick, ident and
             // host from the email. The ident is the part before '@'.
             var prefix = ":" + _nickName + "!" + _email;
-            result = prefix + " " + rawline;
-            return result;
+            return prefix + " " + rawline;
         }
 
         private void OnMessageReceived(Message message)
@@ -642,11 +630,7 @@ namespace dIRca.Network
 
             if (eh != null)
             {
-                var args = new MessageEventArgs()
-                               {
-                                   Message = message
-                               };
-                eh(this, args);
+                eh(this, new MessageEventArgs() { Message = message });
             }
         }
 
@@ -656,11 +640,7 @@ namespace dIRca.Network
 
             if (eh != null)
             {
-                var args = new MessageEventArgs()
-                               {
-                                   Message = message
-                               };
-                eh(this, args);
+                eh(this, new MessageEventArgs() { Message = message });
             }
         }
 

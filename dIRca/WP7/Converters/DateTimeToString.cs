@@ -13,8 +13,7 @@ namespace dIRca.WP7.Converters {
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
             if(parameter == null) {
-                DateTime theItem = (DateTime)value;
-                return theItem.ToString(culture);
+                return ((DateTime)value).ToString(culture);
             }
             return ((DateTime)value).ToString(parameter as string, culture);
         }

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using dIRca.Data.Services;
-using dIRca.Data.Settings;
 using dIRca.Network;
 using dIRca.WP7.Extras.Services;
 using dIRca.WP7.Views;
@@ -37,7 +36,7 @@ namespace dIRca.WP7.ViewModels
                 _lastConnectionService = lastConnectionService;
                 // Settings are passed as the connection manager's IClient, so it takes its client
                 // details from the current settings object.
-                _connectionManager = new ConnectionManager((IClient)_settingService.Settings);
+                _connectionManager = new ConnectionManager(_settingService.Settings);
             } 
 
             // Connect starts enabled. CanDisconnect keeps its default of false until the first
@@ -77,8 +76,7 @@ namespace dIRca.WP7.ViewModels
                     if(CanDisconnect == false)
                         CanDisconnect = true;
 
-                    var channels = Pages.Where(p => p.Model.Name == e.Name);
-                    var channel = channels.FirstOrDefault();
+                    var channel = Pages.FirstOrDefault(p => p.Model.Name == e.Name);
                     channel.Refresh();
                 });
             };
@@ -272,7 +270,7 @@ namespace dIRca.WP7.ViewModels
         /// <summary>
         /// Null until the view runs LayoutRootCommand. TakeScreenshot captures this element.
         /// </summary>
-        public System.Windows.FrameworkElement LayoutRoot { get; private set; }
+        public FrameworkElement LayoutRoot { get; private set; }
 
         private RelayCommand<FrameworkElement> _layoutRootCommand;
 
@@ -402,7 +400,7 @@ namespace dIRca.WP7.ViewModels
         }
 
 
-        public ConnectionManager _connectionManager;
+        private readonly ConnectionManager _connectionManager;
 
         bool _isFirstMessage;
 
